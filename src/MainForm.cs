@@ -11,19 +11,17 @@ namespace HumanJapaneseClient
     {
         private static string dataPath = Path.Combine(Application.StartupPath, "data");
 
-        private ActivationHelper activationHelper;
         private ReferenceItemManager referenceItemManager;
-        private ReviewManager reviewManager;
         private EventClearingHouse eventClearingHouse;
 
         public MainForm()
         {
-            this.activationHelper = new ActivationHelper();
-            this.Text = Application.ProductName + (this.activationHelper.IsActivated ? "" : " (not activated)");
+            ActivationHelper activationHelper = new ActivationHelper();
+            this.Text = Application.ProductName + (activationHelper.IsActivated ? "" : " (not activated)");
             this.Size = new Size(900, 600);
 
             this.referenceItemManager = new ReferenceItemManager(Path.Combine(dataPath, "reference.xml"));
-            this.reviewManager = new ReviewManager(Path.Combine(dataPath, "review.xml"));
+            ReviewManager reviewManager = new ReviewManager(Path.Combine(dataPath, "review.xml"));
             this.eventClearingHouse = new EventClearingHouse();
             this.eventClearingHouse.ReferenceRequested += this.ShowReference;
             this.eventClearingHouse.FigureRequested += this.ShowPageWindow;
@@ -41,7 +39,7 @@ namespace HumanJapaneseClient
             ListBox reviewList = new ListBox();
             reviewList.Dock = DockStyle.Left;
             reviewList.Width = 200;
-            reviewList.Items.AddRange(this.reviewManager.AllItems.ToArray());
+            reviewList.Items.AddRange(reviewManager.AllItems.ToArray());
             reviewList.DoubleClick += delegate
             {
                 ReviewItem item = reviewList.SelectedItem as ReviewItem;
