@@ -28,9 +28,9 @@ namespace HumanJapaneseClient.engine
                 reader.XmlResolver = null;
                 while (reader.Read())
                 {
-                    if (reader.LocalName == "di")
+                    if (reader.LocalName == "di" && reader.NodeType == XmlNodeType.Element)
                         ReadDictionaryItem(reader);
-                    if (reader.LocalName == "term")
+                    if (reader.LocalName == "term" && reader.NodeType == XmlNodeType.Element)
                         ReadReferenceTerm(reader);
                 }
             }

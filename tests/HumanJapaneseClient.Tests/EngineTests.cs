@@ -45,6 +45,16 @@ public class EngineTests
     }
 
     [Fact]
+    public void EntriesWithEndTagsAreRead()
+    {
+        ReferenceItemManager manager = new ReferenceItemManager(TempFile(
+            "<reference><term id=\"kana\" title=\"t\" meaning=\"m\"></term><di id=\"inu\" title=\"t\" meaning=\"dog\" part=\"noun\"></di></reference>"));
+
+        Assert.Equal("m", manager.SearchExact("kana").Meaning);
+        Assert.Equal("dog", manager.SearchExact("inu").Meaning);
+    }
+
+    [Fact]
     public void ReviewItemsAreReadInDocumentOrder()
     {
         ReviewManager manager = new ReviewManager(DataFile("review.xml"));
