@@ -48,12 +48,12 @@ namespace HumanJapaneseClient
                 // Expected form is url~caption~width~height, e.g. "figure:a.png~Big%20cat~300~200"
                 // gives "a.png", "Big cat", 300, 200. Fewer than four parts or a non-numeric size
                 // throws instead of returning false.
-                string[] pair = s.Split('~');
+                string[] parts = s.Split('~');
 
-                string url = pair[0];
-                string caption = HttpUtility.UrlDecode( pair[1] );
-                int width = int.Parse(pair[2]);
-                int height = int.Parse(pair[3]);
+                string url = parts[0];
+                string caption = HttpUtility.UrlDecode( parts[1] );
+                int width = int.Parse(parts[2]);
+                int height = int.Parse(parts[3]);
 
                 if (FigureRequested != null)
                     FigureRequested(url, caption, width, height);
@@ -65,12 +65,12 @@ namespace HumanJapaneseClient
                 string s = uri.Substring(uri.IndexOf(quizHref) + quizHref.Length);
                 // Quiz order differs from figures: url~width~height~caption, with the caption
                 // last.
-                string[] pair = s.Split('~');
+                string[] parts = s.Split('~');
                 
-                string url = pair[0];
-                int width = int.Parse(pair[1]);
-                int height = int.Parse(pair[2]);
-                string caption = HttpUtility.UrlDecode( pair[3] );
+                string url = parts[0];
+                int width = int.Parse(parts[1]);
+                int height = int.Parse(parts[2]);
+                string caption = HttpUtility.UrlDecode( parts[3] );
 
                 if (QuizRequested != null)
                     QuizRequested(url, caption, width, height);
