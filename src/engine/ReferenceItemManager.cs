@@ -87,7 +87,7 @@ namespace HumanJapaneseClient.engine
             List<ReferenceItem> list = new List<ReferenceItem>();
             query = query.Trim().ToLower();
             
-            int nbresult = 0;
+            int resultCount = 0;
             // Dictionary key order is unspecified, so which matches make the cut is not ranked. An
             // empty query matches every key and returns the first 15 enumerated.
             foreach(String term in terms.Keys)
@@ -95,8 +95,8 @@ namespace HumanJapaneseClient.engine
                 if (term.StartsWith(query))
                 {
                     list.Add(terms[term]);
-                    nbresult++;
-                    if (nbresult >= MaxSearchResults)
+                    resultCount++;
+                    if (resultCount >= MaxSearchResults)
                         break;
                 }
             }
